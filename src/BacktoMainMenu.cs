@@ -1,0 +1,14 @@
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class BacktoMainMenu : MonoBehaviour
+{
+    public void LoadMainMenu()
+    {
+         // Loading through the network scene manager moves every connected client to the menu, not
+         // just this one.
+         NetworkManager.Singleton.SceneManager.LoadScene("MainMenu",LoadSceneMode.Single);
+    }
+}
