@@ -28,5 +28,6 @@ public class BulletsSpawner : NetworkBehaviour
         // The speed is a plain multiplier on the forward vector, so a speed of 1 moves about one
         // unit per second.
         rigidbody.velocity = transform.forward * speed;
+        bulletobj.GetComponent<NetworkObject>().Spawn();
     }
 }
