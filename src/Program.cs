@@ -17,7 +17,7 @@ using Console = System.Console;
 public static class Program
 {
     public static readonly Color32 SystemColour = new(255, 200, 0, 255), PlayerColour = new(255, 255, 255, 255);
-    static GameObject panel;
+    public static GameObject panel;
 
     public static void Main()
     {
@@ -83,7 +83,7 @@ public static class Program
                 Input.Press(KeyCode.Return);
                 break;
             case "type":
-                if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject?.GetComponent<TMP_InputField>() is TMP_InputField input)
+                if (EventSystem.current?.currentSelectedGameObject?.GetComponent<TMP_InputField>() is TMP_InputField input)
                 {
                     input.text += rest;
                 }

@@ -29,7 +29,7 @@ public class NetworkManager : MonoBehaviour
     {
         IsServer = true;
         ConnectedClientsIds.Add(LocalClientId);
-        SpawnSceneObjects();
+        FindObjectsOfType<NetworkObject>().Where(o => !o.IsSpawned).ToList().ForEach(o => o.Spawn());
         return true;
     }
 
@@ -40,8 +40,6 @@ public class NetworkManager : MonoBehaviour
         ConnectedClientsIds.Add(clientId);
         SceneManager.Synchronize(clientId);
     }
-
-    internal static void SpawnSceneObjects() => FindObjectsOfType<NetworkObject>().Where(o => !o.IsSpawned).ToList().ForEach(o => o.Spawn());
 }
 
 public class NetworkSceneManager
@@ -61,7 +59,6 @@ public class NetworkSceneManager
         List<ulong> clients = NetworkManager.Singleton.ConnectedClientsIds.ToList();
         clients.ForEach(id => OnLoad?.Invoke(id, sceneName, loadSceneMode, new AsyncOperation()));
         SceneManager.Load(SceneManager.IndexOf(sceneName));
-        NetworkManager.SpawnSceneObjects();
         clients.ForEach(id => OnLoadComplete?.Invoke(id, sceneName, loadSceneMode));
         OnLoadEventCompleted?.Invoke(sceneName, loadSceneMode, clients, new List<ulong>());
     }
@@ -87,7 +84,7 @@ public class NetworkObject : Component
         gameObject.components.OfType<NetworkBehaviour>().ToList().ForEach(b => b.OnNetworkSpawn());
     }
 
-    public void Despawn(bool destroy = true)
+    public void Despawn(bool destroy)
     {
         IsSpawned = false;
         if (destroy)

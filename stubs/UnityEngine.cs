@@ -59,11 +59,6 @@ public class Object
             clone.gameObject = copy;
             copy.components.Add(clone);
             copies[component] = clone;
-            if (clone is MonoBehaviour behaviour)
-            {
-                behaviour.started = false;
-                behaviour.routines = new();
-            }
         }
         foreach (Transform child in original.transform.children)
         {
@@ -276,7 +271,7 @@ public static class Time
 
 public enum KeyCode
 {
-    Return = 13
+    Return
 }
 
 public static class Input
@@ -319,7 +314,7 @@ public static class Debug
 
 public static class Mathf
 {
-    public const float Rad2Deg = 180 / MathF.PI, Deg2Rad = MathF.PI / 180;
+    public const float Rad2Deg = 180 / MathF.PI;
 
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
@@ -328,7 +323,7 @@ public static class Mathf
     public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
     {
         target = current + ((target - current) % 360 + 540) % 360 - 180;
-        float omega = 2 / smoothTime, x = omega * Time.deltaTime, decay = 1 / (1 + x + 0.48f * x * x + 0.235f * x * x * x);
+        float omega = 2 / smoothTime, decay = MathF.Exp(-omega * Time.deltaTime);
         float change = current - target, pull = (currentVelocity + omega * change) * Time.deltaTime;
         currentVelocity = (currentVelocity - omega * pull) * decay;
         return target + (change + pull) * decay;
@@ -363,7 +358,7 @@ public struct Quaternion
     // Turns about z first, then x, then y, as the engine does.
     public static Vector3 operator *(Quaternion q, Vector3 v)
     {
-        Vector3 a = q.angles * Mathf.Deg2Rad;
+        Vector3 a = q.angles * (1 / Mathf.Rad2Deg);
         var turned = System.Numerics.Vector3.Transform(new(v.x, v.y, v.z), System.Numerics.Quaternion.CreateFromYawPitchRoll(a.y, a.x, a.z));
         return new(turned.X, turned.Y, turned.Z);
     }

@@ -20,9 +20,9 @@ public class JobTests
     static T[] Find<T>() => Program.Find<T>();
     static string Scene() => SceneManager.GetActiveScene().name;
     static string[] Chat() => Find<TextMeshProUGUI>().Select(t => (t.color.Equals(Program.SystemColour) ? "system: " : "player: ") + t.text).ToArray();
-    static GameObject Field() => Find<TMP_InputField>().Single().gameObject;
+    static TMP_InputField Field() => Find<TMP_InputField>().Single();
     static float[] Figures() => Find<PlayerLobbyControl>().Select(f => f.transform.position.x).ToArray();
-    static bool PanelShown() => Find<Transform>().Single(t => t.gameObject.name == "LoadingPanel").gameObject.activeSelf;
+    static bool PanelShown() => Program.panel.activeSelf;
     static Transform[] Players() => Find<PlayerScript>().Select(p => p.transform).ToArray();
 
     static Transform Landed()
@@ -58,10 +58,10 @@ public class JobTests
     public void Job4_ReturnOpensTheFieldThenSends()
     {
         Run("host", "enter");
-        Assert.Same(Field(), EventSystem.current.currentSelectedGameObject);
+        Assert.Same(Field().gameObject, EventSystem.current.currentSelectedGameObject);
         Run("type hello", "enter");
         Assert.Equal($"player: {Environment.UserName}: hello", Chat().Last());
-        Assert.Equal("", Field().GetComponent<TMP_InputField>().text);
+        Assert.Equal("", Field().text);
     }
 
     [Fact]
@@ -69,9 +69,9 @@ public class JobTests
     {
         SteamMatchmaking.CreateLobbyAsync(0);
         Run("enter", "type hello", "enter");
-        Assert.Equal("", Field().GetComponent<TMP_InputField>().text);
+        Assert.Equal("", Field().text);
         Run("host", "enter", "enter");
-        Assert.False(Field().activeSelf);
+        Assert.False(Field().gameObject.activeSelf);
         Assert.Null(EventSystem.current.currentSelectedGameObject);
         Assert.Equal(2, Chat().Length);
     }
