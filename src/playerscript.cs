@@ -84,14 +84,14 @@ public class PlayerScript : NetworkBehaviour
         verticalVelocity += gravity * Time.deltaTime;
 
         // Gravity is computed by the owner and applied on the server every frame.
-        JumpAndGravityServerRPC(verticalVelocity);
+        JumpAndGravityServerRPC(verticalVelocity, Time.deltaTime);
     }
 
     [ServerRpc]
-    void JumpAndGravityServerRPC(float verticalVelocity)
+    void JumpAndGravityServerRPC(float verticalVelocity, float deltaTime)
     {
-        // Time.deltaTime here is the server's frame time, not the time of the client's frame.
-        player.Move(new Vector3(0f,verticalVelocity , 0f) * Time.deltaTime);
+        // The owner's frame time scales the move, whatever the server's frame rate.
+        player.Move(new Vector3(0f,verticalVelocity , 0f) * deltaTime);
     }
 
     private void GroundCheck()
@@ -120,7 +120,7 @@ public class PlayerScript : NetworkBehaviour
             // Remembering the last input lets the figure keep its facing once keys are released.
             directionNotPressed = new Vector3(horizontal, 0f , vertical).normalized;
             
-            moveServerRPC(moveDir);
+            moveServerRPC(moveDir, Time.deltaTime);
             
         }
         else
@@ -147,9 +147,9 @@ public class PlayerScript : NetworkBehaviour
     }
 
     [ServerRpc]
-    void moveServerRPC(Vector3 moveDir)
+    void moveServerRPC(Vector3 moveDir, float deltaTime)
     {
-        player.Move(moveDir.normalized * characterSpeed * Time.deltaTime);
+        player.Move(moveDir.normalized * characterSpeed * deltaTime);
     }
 
     
