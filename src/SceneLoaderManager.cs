@@ -34,9 +34,12 @@ public class SceneLoaderManager : NetworkBehaviour
 
     private void SyncCompleted(ulong clientId)
     {
-        // A player is spawned for each client that finishes syncing, owned by that client.
-        GameObject netplayerInstance = Instantiate(playerReference);
-        netplayerInstance.GetComponent<NetworkObject>().SpawnWithOwnership(clientId);
+        // Only the server spawns, and only for a late joiner: before that, the GamePlay load does.
+        if(IsServer && SceneManager.GetActiveScene().name == "GamePlay")
+        {
+            GameObject netplayerInstance = Instantiate(playerReference);
+            netplayerInstance.GetComponent<NetworkObject>().SpawnWithOwnership(clientId);
+        }
         StartCoroutine(act());
     }
 

@@ -115,7 +115,9 @@ public class JobTests
     public void Job9_ALateJoinerGetsItsPlayer()
     {
         Run("host", "connect");
-        Assert.Equal(1ul, Players().Single().GetComponent<NetworkObject>().OwnerClientId);
+        Assert.Empty(Players());
+        Run("play", "connect");
+        Assert.Equal(2ul, Players()[2].GetComponent<NetworkObject>().OwnerClientId);
     }
 
     [Fact]
@@ -134,10 +136,9 @@ public class JobTests
     [Fact]
     public void PlayersIgnoreInputTheyDoNotOwnOrInTheAir()
     {
-        Run("host", "connect", "move 1 0", "wait 1");
-        Assert.Equal("(100.00, 10.00, 100.00)", Players().Single().position.ToString());
-        Run("play", "wait 0.5");
+        Run("host", "play", "connect", "move 1 0", "wait 0.5");
         Assert.Equal(100, Players()[0].position.x);
+        Assert.Equal("(100.00, 10.00, 100.00)", Players()[1].position.ToString());
     }
 
     [Fact]
