@@ -11,6 +11,7 @@ public class SceneLoaderManager : NetworkBehaviour
     [SerializeField] private GameObject LoadingPanel;
     public static SceneLoaderManager instance; 
     [SerializeField]private GameObject playerReference;
+    private int loadedClients;
     
     private void Awake() 
     {
@@ -58,8 +59,8 @@ public class SceneLoaderManager : NetworkBehaviour
 
     private void SceneLoadComplete(ulong clientId, string sceneName, LoadSceneMode loadSceneMode)
     {
-        // Treats the client id as a slider index, so ids must stay below the slider count.
-        playersSliders[clientId].value = 1;
+        // Each client that finishes fills the next slider, as ids can pass the slider count.
+        playersSliders[loadedClients++].value = 1;
     }
 
     private void SceneStartedLoading(ulong clientId, string sceneName, LoadSceneMode loadSceneMode, AsyncOperation asyncOperation)
@@ -91,6 +92,7 @@ public class SceneLoaderManager : NetworkBehaviour
                 netplayerInstance.transform.position = new Vector3(100,100,100);
             }
         }
+        loadedClients = 0;
         StartCoroutine(act());
     }
     IEnumerator act()
