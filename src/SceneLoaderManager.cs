@@ -54,6 +54,7 @@ public class SceneLoaderManager : NetworkBehaviour
         NetworkManager.Singleton.SceneManager.OnLoad -= SceneStartedLoading;
         NetworkManager.Singleton.SceneManager.OnLoadComplete -= SceneLoadComplete;
         NetworkManager.Singleton.SceneManager.OnLoadEventCompleted -= AllClientsDoneLoading;
+        NetworkManager.Singleton.SceneManager.OnSynchronize -= SyncStarted;
         NetworkManager.Singleton.SceneManager.OnSynchronizeComplete -= SyncCompleted;
     }
 
