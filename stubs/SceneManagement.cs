@@ -28,6 +28,7 @@ public static class SceneManager
 
     // Like the engine, the load completes at the end of the frame.
     public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;
+    public static void LoadScene(string sceneName) => pending = IndexOf(sceneName);
 
     internal static int IndexOf(string name) => scenes.FindIndex(s => s.name == name);
 

@@ -164,6 +164,9 @@ public class JobTests
     [Fact]
     public void Job13_BackToTheMenuForEveryClient()
     {
+        SceneManager.LoadScene(2);
+        Run("wait 0.1", "menu");
+        Assert.Equal("MainMenu", Scene());
         Run("host", "join alice", "play", "wait 1", "menu");
         Assert.Equal("MainMenu", Scene());
         Assert.True(PanelShown());
