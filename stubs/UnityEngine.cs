@@ -189,7 +189,7 @@ public class MonoBehaviour : Component
     internal void Disable()
     {
         Send("OnDisable");
-        routines.Clear();
+        routines = new();
     }
 
     public void StartCoroutine(IEnumerator routine)
@@ -197,7 +197,7 @@ public class MonoBehaviour : Component
         if (routine.MoveNext())
         {
             float start = Time.time, seconds = (routine.Current as WaitForSeconds)?.seconds ?? 0;
-            routines.Add((routine, (routine.Current as WaitUntil)?.predicate ?? (() => Time.time > start && Time.time >= start + seconds)));
+            routines = [.. routines, (routine, (routine.Current as WaitUntil)?.predicate ?? (() => Time.time > start && Time.time >= start + seconds))];
         }
     }
 
