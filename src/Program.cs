@@ -190,7 +190,7 @@ public static class Program
         bullet.AddComponent<Rigidbody>();
         bullet.AddComponent<BulletScript>();
         Add<BulletsSpawner>(player, ("BullerPrefab", bullet));
-        player.AddComponent<networrrrrrk>();
+        player.AddComponent<NetworkSpawnLogger>();
         return player;
     }
 

@@ -1,7 +1,7 @@
 using Unity.Netcode;
 using UnityEngine;
 
-public class networrrrrrk : NetworkBehaviour
+public class NetworkSpawnLogger : NetworkBehaviour
 {
     public override void OnNetworkSpawn()
     {
