@@ -33,10 +33,10 @@ public class JobTests
     }
 
     [Fact]
-    public void Job1_BootMovesOnToTheMainMenu() => Assert.Equal("MainMenu", Scene());
+    public void BootMovesOnToTheMainMenu() => Assert.Equal("MainMenu", Scene());
 
     [Fact]
-    public void Job2_TheFirstLobbySaverIsKeptAndLeavesOnQuit()
+    public void TheFirstLobbySaverIsKeptAndLeavesOnQuit()
     {
         Run("host");
         LobbySaver first = LobbySaver.instance;
@@ -48,14 +48,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_LobbyEventsPostLines()
+    public void LobbyEventsPostLines()
     {
         Run("host", "join alice", "say alice hi", "invite bob", "request", "leave alice");
         Assert.Equal(new[] { "system: Lobby has been created", "system: You joined the lobby", "system: alice joined the lobby", "player: alice: hi", "system: bob invited you to their lobby  ", "system:  You are trying to connect to a lobby.", "system: alice Left the lobby" }, Chat());
     }
 
     [Fact]
-    public void Job4_ReturnOpensTheFieldThenSends()
+    public void ReturnOpensTheFieldThenSends()
     {
         Run("host", "enter");
         Assert.Same(Field().gameObject, EventSystem.current.currentSelectedGameObject);
@@ -77,7 +77,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_ANewMessageScrollsToTheBottom()
+    public void ANewMessageScrollsToTheBottom()
     {
         Find<Scrollbar>().Single().value = 1;
         Run("host");
@@ -85,7 +85,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_OneFigurePerMember()
+    public void OneFigurePerMember()
     {
         Run("host", "join alice");
         Assert.Equal(new[] { 0f, 2f }, Figures());
@@ -94,7 +94,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_TheLoadingScreenFillsThenHides()
+    public void TheLoadingScreenFillsThenHides()
     {
         Run("host", "join alice", "connect", "play");
         Assert.True(PanelShown());
@@ -104,7 +104,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_APlayerPerClientInGamePlay()
+    public void APlayerPerClientInGamePlay()
     {
         Run("host", "connect", "play");
         Assert.Equal(new ulong[] { 0, 1 }, Find<NetworkObject>().Skip(1).Select(o => o.OwnerClientId));
@@ -112,7 +112,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_ALateJoinerGetsItsPlayer()
+    public void ALateJoinerGetsItsPlayer()
     {
         Run("host", "connect");
         Assert.Empty(Players());
@@ -121,7 +121,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_TheOwnedPlayerLandsThenWalks()
+    public void TheOwnedPlayerLandsThenWalks()
     {
         var log = new StringWriter();
         Console.SetOut(log);
@@ -142,7 +142,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_TheRightButtonFiresAlongTheFacing()
+    public void TheRightButtonFiresAlongTheFacing()
     {
         Transform player = Landed();
         Run("move 1 0", "wait 1", "move 0 0", "shoot");
@@ -152,7 +152,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_ABulletExpiresAfterFiveSeconds()
+    public void ABulletExpiresAfterFiveSeconds()
     {
         Landed();
         Run("shoot", "wait 4.5");
@@ -162,7 +162,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_BackToTheMenuForEveryClient()
+    public void BackToTheMenuForEveryClient()
     {
         SceneManager.LoadScene(2);
         Run("wait 0.1", "menu");
@@ -174,7 +174,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_ScriptoLoadsThePreviousScene()
+    public void ScriptoLoadsThePreviousScene()
     {
         SceneManager.LoadScene(2);
         Run("wait 0.1");
