@@ -102,7 +102,7 @@ public static class Program
                 Object.FindObjectsOfType<BacktoMainMenu>().FirstOrDefault()?.LoadMainMenu();
                 break;
             case "back":
-                Object.FindObjectsOfType<scripto>().FirstOrDefault()?.pressed();
+                Object.FindObjectsOfType<BackToPreviousScene>().FirstOrDefault()?.pressed();
                 break;
             case "show":
                 break;
@@ -176,7 +176,7 @@ public static class Program
     {
         new GameObject("Main Camera").tag = "MainCamera";
         new GameObject("MenuButton").AddComponent<BacktoMainMenu>();
-        new GameObject("BackButton").AddComponent<scripto>();
+        new GameObject("BackButton").AddComponent<BackToPreviousScene>();
     }
 
     static GameObject PlayerPrefab()

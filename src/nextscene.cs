@@ -2,7 +2,7 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public class scripto : MonoBehaviour
+public class BackToPreviousScene : MonoBehaviour
 {
    public void pressed()
     {

@@ -174,7 +174,7 @@ public class JobTests
     }
 
     [Fact]
-    public void ScriptoLoadsThePreviousScene()
+    public void BackLoadsThePreviousScene()
     {
         SceneManager.LoadScene(2);
         Run("wait 0.1");
