@@ -24,10 +24,9 @@ public class BulletsSpawner : NetworkBehaviour
     private void SpawnBulletServerRpc()
     {
         GameObject bulletobj = Instantiate(BullerPrefab,transform.position,transform.rotation);
-        Rigidbody rigidbody = bulletobj.GetComponent<Rigidbody>();
         // The speed is a plain multiplier on the forward vector, so a speed of 1 moves about one
         // unit per second.
-        rigidbody.velocity = transform.forward * speed;
+        bulletobj.GetComponent<Rigidbody>().velocity = transform.forward * speed;
         bulletobj.GetComponent<NetworkObject>().Spawn();
     }
 }

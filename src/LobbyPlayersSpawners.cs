@@ -57,7 +57,7 @@ public class LobbyPlayersSpawners : MonoBehaviour
         // lobby has members.
         for(int i =0; i < lobby.MemberCount; i++)
         {
-            GameObject player = Instantiate(playerPrefab,PlayersPositions[i].position,transform.rotation,PlayersObjects.transform);
+            Instantiate(playerPrefab,PlayersPositions[i].position,transform.rotation,PlayersObjects.transform);
         }
     }
 }
