@@ -55,7 +55,7 @@ public class ChatManager : MonoBehaviour
        newMessage.GetComponent<TextMeshProUGUI>().text = msg;
        newMessage.GetComponent<TextMeshProUGUI>().color = _systemTextcolor;
     }
-    private void SendPlayerMessag(string msg, Friend friend)
+    private void SendPlayerMessage(string msg, Friend friend)
     {
        GameObject newMessage  = Instantiate(_messagePrefab,_messagesContainer.transform);
        // The sender's Steam name goes in front of the text.
@@ -68,7 +68,7 @@ public class ChatManager : MonoBehaviour
     }
     void OnGameMessageReceived(Lobby lobby, Friend friend, string msg)
     {
-       SendPlayerMessag(msg, friend);
+       SendPlayerMessage(msg, friend);
     }
 
     void OnLobbyInvite(Friend friend, Lobby lobby)
