@@ -41,7 +41,7 @@ public class SceneLoaderManager : NetworkBehaviour
             GameObject netplayerInstance = Instantiate(playerReference);
             netplayerInstance.GetComponent<NetworkObject>().SpawnWithOwnership(clientId);
         }
-        StartCoroutine(act());
+        StartCoroutine(HideLoadingPanel());
     }
 
     public void OnDisable() 
@@ -94,9 +94,9 @@ public class SceneLoaderManager : NetworkBehaviour
             }
         }
         loadedClients = 0;
-        StartCoroutine(act());
+        StartCoroutine(HideLoadingPanel());
     }
-    IEnumerator act()
+    IEnumerator HideLoadingPanel()
     {
       // The short wait keeps the full bars on screen briefly before the panel hides.
       yield return new WaitForSeconds(.4f);
